@@ -56,6 +56,8 @@ namespace Obvelio.OfficeTFSConnector.Common
 
             //Inicialize
 
+            // The setter returns at once for null, so the form without a work item is set up here.
+            SetFormInfo();
             WorkItem = workItem;
         }
 
