@@ -50,10 +50,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Controls
     {
         public enum IconType
         {
-            None,
-            Information,
-            Warning,
-            Error
+            None
         }
 
         public InformationBar()
