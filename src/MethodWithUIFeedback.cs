@@ -34,19 +34,22 @@ using Obvelio.OfficeTFSConnector.Common.Properties;
             if (_currentWaitDialog != null)
             {
                 // A nested call runs the method directly inside the open dialog, showing its own
-                // caption and cancel setting and then restoring the outer ones.
+                // caption and cancel setting and then restoring the outer ones, also when it throws.
                 bool oldCancelable = _currentWaitDialog.Cancelable;
                 string oldCaption = _currentWaitDialog.Caption;
 
                 _currentWaitDialog.Caption = caption;
                 _currentWaitDialog.Cancelable = cancelable;
-                // When this throws, the outer caption and Cancelable are not restored before the
-                // exception propagates.
-                method();
-
-                // Restore the old caption
-                _currentWaitDialog.Caption = oldCaption;
-                _currentWaitDialog.Cancelable = oldCancelable;
+                try
+                {
+                    method();
+                }
+                finally
+                {
+                    // Restore the old caption
+                    _currentWaitDialog.Caption = oldCaption;
+                    _currentWaitDialog.Cancelable = oldCancelable;
+                }
             }
             else
             {
@@ -100,11 +103,16 @@ using Obvelio.OfficeTFSConnector.Common.Properties;
 
                 _currentWaitDialog.Caption = caption;
                 _currentWaitDialog.Cancelable = cancelable;
-                method(param);
-
-                // Restore the old caption
-                _currentWaitDialog.Caption = oldCaption;
-                _currentWaitDialog.Cancelable = oldCancelable;
+                try
+                {
+                    method(param);
+                }
+                finally
+                {
+                    // Restore the old caption
+                    _currentWaitDialog.Caption = oldCaption;
+                    _currentWaitDialog.Cancelable = oldCancelable;
+                }
             }
             else
             {
@@ -160,11 +168,16 @@ using Obvelio.OfficeTFSConnector.Common.Properties;
 
                 _currentWaitDialog.Caption = caption;
                 _currentWaitDialog.Cancelable = cancelable;
-                method(param1, param2);
-
-                // Restore the old caption
-                _currentWaitDialog.Caption = oldCaption;
-                _currentWaitDialog.Cancelable = oldCancelable;
+                try
+                {
+                    method(param1, param2);
+                }
+                finally
+                {
+                    // Restore the old caption
+                    _currentWaitDialog.Caption = oldCaption;
+                    _currentWaitDialog.Cancelable = oldCancelable;
+                }
             }
             else
             {

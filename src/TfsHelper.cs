@@ -317,8 +317,10 @@ namespace Obvelio.OfficeTFSConnector.Common
                 // If we had connected to a server before, but it does not match the new
                 // TFS server specified in tfsName, then make sure the references are cleared.
                 _tfsServer.Dispose();
-                // The current project and query are left as they are when the server changes.
                 _tfsServer = null;
+                // The current project and query belong to the old server, so they are cleared.
+                CurrentProject = null;
+                CurrentQueryGuid = Guid.Empty;
             }
 
             // remember the last server
@@ -357,6 +359,8 @@ namespace Obvelio.OfficeTFSConnector.Common
                 // TFS server specified in tfsName, then make sure the references are cleared.
                 _tfsServer.Dispose();
                 _tfsServer = null;
+                CurrentProject = null;
+                CurrentQueryGuid = Guid.Empty;
             }
 
             // empty the TfsServer property, and reset the lastTfsServer if the connection fails

@@ -40,9 +40,8 @@ namespace Obvelio.OfficeTFSConnector.Common
             // transform the xml data into html
             string html = WorkItemHtmlGenerator.TransformWIReport(document, compiledTransformation);
 
-            // Each call loads and compiles the embedded stylesheet again. Stylesheet failures
-            // surface as InvalidOperationException, while data failures inside GenerateWiXml only
-            // shorten the document.
+            // Each call loads and compiles the embedded stylesheet again. Stylesheet failures and
+            // data failures inside GenerateWiXml surface as InvalidOperationException.
             return html;
         }
 
@@ -154,9 +153,8 @@ namespace Obvelio.OfficeTFSConnector.Common
                 {
                     wiRefName = item;
                     // Every name in the first list must be a key in the dictionary. A missing key
-                    // throws KeyNotFoundException, which the empty catch below absorbs, so the
-                    // remaining fields, discussion, links, external links and attachments are all
-                    // left out of the returned document.
+                    // throws KeyNotFoundException, which the catch below passes on as
+                    // InvalidOperationException.
                     wiInfo = _wiInfoDictionary[wiRefName];
                     AddObjectInWiDocument(document, elementClassification,
                             elementRevisionFields, elementDescription,
@@ -200,8 +198,9 @@ namespace Obvelio.OfficeTFSConnector.Common
                 // Add attachments
                 AddAttachmentsInWiDocument(_wiAttachment, document, elementAttachments);
             }                
-            catch
+            catch (Exception ex)
             {
+                throw new InvalidOperationException("Exception in the GenerateWiXml method: " + ex.Message, ex);
             }
 
             return document;
@@ -218,8 +217,8 @@ namespace Obvelio.OfficeTFSConnector.Common
         {
             XmlElement elementAttachment = null;
 
-            // A null list throws here. That ends the filling in GenerateWiXml the same way a
-            // missing field does.
+            // A null list throws here. That makes GenerateWiXml throw the same way a missing
+            // field does.
             foreach (WIAttachment wiAttachment in _wiAttachment)
             {
                 elementAttachment = document.CreateElement("Attachment");
@@ -635,8 +634,8 @@ namespace Obvelio.OfficeTFSConnector.Common
                 throw new InvalidOperationException("Could not find schema stream as embedded resource.", ex);
             }
 
-            // Start reading at position 0.
-            XmlSchemaStream.Position = 0;
+            // Start reading at position 0. A missing resource is null, which the caller reports.
+            if (XmlSchemaStream != null) XmlSchemaStream.Position = 0;
 
             return XmlSchemaStream;
         }       

@@ -22,11 +22,15 @@ namespace Obvelio.OfficeTFSConnector.Common.Tests
                 TfsHelper.ConnectToTfsServer("TFS01");
                 Assert.Equal("TFS01", TfsHelper.CurrentTfsServer.Name);
                 Assert.Equal(1, changes);
+                TfsHelper.ConnectToTfsProject("Alpha");
+                TfsHelper.CurrentQueryGuid = TestData.AlphaQuery;
 
                 TfsHelper.ConnectToTfsServer("Nowhere");
                 Assert.Null(TfsHelper.CurrentTfsServer);
                 Assert.Equal(string.Empty, TfsHelper.SelectedTfsServer);
                 Assert.Equal(2, changes);
+                Assert.Null(TfsHelper.CurrentProject);
+                Assert.Equal(Guid.Empty, TfsHelper.CurrentQueryGuid);
             });
         }
 
@@ -38,6 +42,10 @@ namespace Obvelio.OfficeTFSConnector.Common.Tests
                 TfsHelper.ConnectToTfsServerByUri("http://localhost:8080/tfs");
                 Assert.Equal("TFS01", TfsHelper.SelectedTfsServer);
                 Assert.Equal(new Uri("http://localhost:8080/tfs"), TfsHelper.CurrentTfsServer.Uri);
+                TfsHelper.ConnectToTfsProject("Alpha");
+
+                TfsHelper.ConnectToTfsServerByUri("http://localhost:8080/other");
+                Assert.Null(TfsHelper.CurrentProject);
             });
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 
@@ -28,6 +29,10 @@ namespace Obvelio.OfficeTFSConnector.Common.Tests
                 "Fixed in Changeset", "Changeset 21065", "log.txt", ">2 KB<", "Server log" })
                 Assert.Contains(shown, html);
             Assert.DoesNotContain("Hidden history", html);
+
+            fields.Remove("System.Reason");
+            Assert.Throws<InvalidOperationException>(() => WorkItemHtmlGenerator.GenerateHtml(fields, new List<WIHistoryItem>(),
+                new List<WILink>(), new List<WIExternalLink>(), new List<WIAttachment>()));
         }
     }
 }
