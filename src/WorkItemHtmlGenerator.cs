@@ -27,12 +27,12 @@ namespace Obvelio.OfficeTFSConnector.Common
         /// GenerateHtml - Build Html from WI data.
         /// </summary>  
         public static string GenerateHtml(Dictionary<string, WIInfo> _wiInfoDictionary,
-            List<WIHistoryItem> _wiHistroy, List<WILink> _wiLinks,
+            List<WIHistoryItem> _wiHistory, List<WILink> _wiLinks,
             List<WIExternalLink> _wiExternalLinks, List<WIAttachment> _wiAttachment)
         {
             // create xml doc
             XmlDocument document = WorkItemHtmlGenerator.GenerateWiXml(_wiInfoDictionary,
-                 _wiHistroy, _wiLinks, _wiExternalLinks, _wiAttachment);
+                 _wiHistory, _wiLinks, _wiExternalLinks, _wiAttachment);
 
             // read the xsl file
             XslCompiledTransform compiledTransformation = WorkItemHtmlGenerator.GetSchemaForTransformation();
@@ -53,7 +53,7 @@ namespace Obvelio.OfficeTFSConnector.Common
         /// </para>
         /// </summary> 
         private static XmlDocument GenerateWiXml(Dictionary<string, WIInfo> _wiInfoDictionary,
-            List<WIHistoryItem> _wiHistroy, List<WILink> _wiLinks, 
+            List<WIHistoryItem> _wiHistory, List<WILink> _wiLinks, 
             List<WIExternalLink> _wiExternalLinks, List<WIAttachment> _wiAttachment)
         {
             // create xml doc
@@ -186,7 +186,7 @@ namespace Obvelio.OfficeTFSConnector.Common
                 }
 
                 // Add discussion
-                AddHistoryInWiDocument(_wiHistroy, document, elementDiscussion);
+                AddHistoryInWiDocument(_wiHistory, document, elementDiscussion);
 
                 // Add links
                 AddLinksInWiDocument(_wiLinks, document, elementRelatedLinks,
@@ -404,11 +404,11 @@ namespace Obvelio.OfficeTFSConnector.Common
         /// WorkItemHtmlGenerator: Add history item to WI data.
         /// </para>
         /// </summary> 
-        private static void AddHistoryInWiDocument(List<WIHistoryItem> _wiHistroy,
+        private static void AddHistoryInWiDocument(List<WIHistoryItem> _wiHistory,
             XmlDocument document, XmlElement elementDiscussion)
         {
             XmlElement elementEntry = null;
-            foreach (WIHistoryItem wiHistoryItem in _wiHistroy)
+            foreach (WIHistoryItem wiHistoryItem in _wiHistory)
             {
                 elementEntry = document.CreateElement("Entry");
                 elementDiscussion.AppendChild(elementEntry);
