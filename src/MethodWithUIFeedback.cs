@@ -298,7 +298,7 @@ using Obvelio.OfficeTFSConnector.Common.Properties;
         /// </summary>
         public static bool IsExecuting
         {
-            get { return (_currentWaitDialog == null) ? false : true; }
+            get { return _currentWaitDialog != null; }
         }
 
         /// <summary>

@@ -539,11 +539,9 @@ namespace Obvelio.OfficeTFSConnector.Common
             // Keeps only the simple name; the version, culture and key parts of the requested name
             // are ignored.
             string simpleName = nameSplit[0];
-            Assembly asm = null;
             // Returns null when the file is not found, so the runtime goes on to report its own
             // load failure.
-            asm = LoadVSPrivateAssembly(simpleName);
-            return asm;
+            return LoadVSPrivateAssembly(simpleName);
         }
 
 

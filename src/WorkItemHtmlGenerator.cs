@@ -542,11 +542,10 @@ namespace Obvelio.OfficeTFSConnector.Common
         /// </summary> 
         private static string CleanHTML(string html)
         {
-            string cleanedText = html;
             // CRLF is removed as a unit before lone CR and LF. Backslashes are replaced before
             // quotes, so the backslash added in front of each quote is not itself turned into
             // &#92;. Example: "a\r\nb\c'd" becomes "ab&#92;c\'d".
-            return cleanedText.Replace(Environment.NewLine, string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty).Replace(@"\", "&#92;").Replace(@"'", @"\'");
+            return html.Replace(Environment.NewLine, string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty).Replace(@"\", "&#92;").Replace(@"'", @"\'");
         }
 
         /// <summary>  
@@ -556,13 +555,12 @@ namespace Obvelio.OfficeTFSConnector.Common
         /// </summary> 
         private static string CleanLongText(string text)
         {
-            string cleanedText = text;
             string br = "<br/>";
             // Environment.NewLine ("\r\n" on Windows) is replaced first, so a CRLF pair becomes
             // one <br/> and not two. A lone CR or LF also becomes one <br/>. Quotes are escaped
             // after backslashes for the same reason as in CleanHTML. Example: "a\r\nb'c" becomes
             // "a<br/>b\'c".
-            return cleanedText.Replace(Environment.NewLine, br).Replace("\n", br).Replace("\r", br).Replace(@"\", "&#92;").Replace(@"'", @"\'");
+            return text.Replace(Environment.NewLine, br).Replace("\n", br).Replace("\r", br).Replace(@"\", "&#92;").Replace(@"'", @"\'");
         }
 
 
